@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using RestSharp;
 using System.Windows;
 using WechatTool.Entity;
-using WechatTool.Net;
 using WechatTool.Util;
 
 namespace WechatTool
