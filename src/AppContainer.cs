@@ -64,15 +64,14 @@ namespace WechatTool
         /// </summary>
         public void StartAndEmbedProcess(string path)
         {
-            _process = Process.Start(path);
-            WatchExit();
-            _process.WaitForInputIdle();
-            while (_process.MainWindowHandle == IntPtr.Zero)
+            Process process = Process.Start(path);
+            process.WaitForInputIdle();
+            while (process.MainWindowHandle == IntPtr.Zero)
             {
                 Thread.Sleep(100);
-                _process.Refresh();
+                process.Refresh();
             }
-            updateTopWindow(_process.MainWindowHandle);
+            EmbedProcess(process);
             if (ProcessLoadCompleteEvent != null)
             {
                 ProcessLoadCompleteEvent();
@@ -82,12 +81,6 @@ namespace WechatTool
         public void EmbedProcess(Process process)
         {
             _process = process;
-            WatchExit();
-            updateTopWindow(_process.MainWindowHandle);
-        }
-
-        private void WatchExit()
-        {
             // Exited is raised on a thread-pool thread.
             _process.EnableRaisingEvents = true;
             _process.Exited += delegate
@@ -97,6 +90,7 @@ namespace WechatTool
                     ProcessExitedHandle();
                 }
             };
+            updateTopWindow(_process.MainWindowHandle);
         }
 
         public void updateTopWindow(IntPtr newWindow)
