@@ -246,11 +246,12 @@ namespace WechatTool
                     try
                     {
                         // A non-string item becomes null here. The resulting exception, like any
-                        // clipboard failure, is swallowed, and the key chord is still sent.
+                        // clipboard failure, skips the item, so no stale clipboard content is pasted.
                         Clipboard.SetDataObject(item as string);
                     }
                     catch (Exception)
                     {
+                        continue;
                     }
                 }
 

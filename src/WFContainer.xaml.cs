@@ -104,9 +104,9 @@ namespace WechatTool
             }
             catch (Exception e)
             {
-                // A start failure is only logged; no delegate is raised, so callers get neither an
-                // exit nor a login notification.
+                // A start failure is logged and reported to callers as a process exit.
                 WriteLog.WriteError("打开微信失败:" + e.ToString());
+                ConProcessExited();
             }
         }
 
@@ -248,14 +248,15 @@ namespace WechatTool
                         IntPtr hbmp = Win32API.CreateCompatibleBitmap(hscrdc, (int)(50 * SystemUtil.GetSystemDpiX()), (int)(100 * SystemUtil.GetSystemDpiY()));
                         if (hbmp != IntPtr.Zero)
                         {
-                            Win32API.SelectObject(hbitmap, hbmp);
+                            IntPtr hold = Win32API.SelectObject(hbitmap, hbmp);
                             Win32API.PrintWindow(hWnd, hbitmap, 0);
+                            Win32API.SelectObject(hbitmap, hold);
                             bmp = System.Drawing.Image.FromHbitmap(hbmp);
                             Win32API.DeleteObject(hbmp);
                         }
-                        Win32API.DeleteObject(hbitmap);
+                        Win32API.DeleteDC(hbitmap);
                     }
-                    Win32API.DeleteDC(hscrdc);
+                    Win32API.ReleaseDC(hWnd, hscrdc);
                 }
             }
             catch (Exception ex)
