@@ -237,26 +237,26 @@ namespace WechatTool
             System.Drawing.Bitmap bmp = null;
             try
             {
-                IntPtr hscrdc = Win32API.GetWindowDC(hWnd);
-                if (hscrdc != IntPtr.Zero)
+                IntPtr hwindc = Win32API.GetWindowDC(hWnd);
+                if (hwindc != IntPtr.Zero)
                 {
-                    IntPtr hbitmap = Win32API.CreateCompatibleDC(hscrdc);
-                    if (hbitmap != IntPtr.Zero)
+                    IntPtr hmemdc = Win32API.CreateCompatibleDC(hwindc);
+                    if (hmemdc != IntPtr.Zero)
                     {
                         // Only the top-left 50 by 100 area, scaled by the DPI factors, is
                         // captured; a factor of 1.5 gives a 75 by 150 bitmap.
-                        IntPtr hbmp = Win32API.CreateCompatibleBitmap(hscrdc, (int)(50 * SystemUtil.GetSystemDpiX()), (int)(100 * SystemUtil.GetSystemDpiY()));
+                        IntPtr hbmp = Win32API.CreateCompatibleBitmap(hwindc, (int)(50 * SystemUtil.GetSystemDpiX()), (int)(100 * SystemUtil.GetSystemDpiY()));
                         if (hbmp != IntPtr.Zero)
                         {
-                            IntPtr hold = Win32API.SelectObject(hbitmap, hbmp);
-                            Win32API.PrintWindow(hWnd, hbitmap, 0);
-                            Win32API.SelectObject(hbitmap, hold);
+                            IntPtr hprev = Win32API.SelectObject(hmemdc, hbmp);
+                            Win32API.PrintWindow(hWnd, hmemdc, 0);
+                            Win32API.SelectObject(hmemdc, hprev);
                             bmp = System.Drawing.Image.FromHbitmap(hbmp);
                             Win32API.DeleteObject(hbmp);
                         }
-                        Win32API.DeleteDC(hbitmap);
+                        Win32API.DeleteDC(hmemdc);
                     }
-                    Win32API.ReleaseDC(hWnd, hscrdc);
+                    Win32API.ReleaseDC(hWnd, hwindc);
                 }
             }
             catch (Exception ex)
