@@ -26,10 +26,10 @@ namespace WechatTool
         const int WM_KEYUP = 0x101;
         const int WM_CHAR = 0x102;
         /// <summary>
-        /// These two are passed to keybd_event as virtual-key codes, not sent as window messages.
+        /// Virtual-key codes passed to keybd_event.
         /// </summary>
-        const int WM_KEY_ENTER = 13;
-        const int WM_KEY_CTRL = 17;
+        const int VK_RETURN = 13;
+        const int VK_CONTROL = 17;
 
         // Declare external function 输入虚拟键值指
         [DllImport("user32", EntryPoint = "GetClassName")]
@@ -156,15 +156,15 @@ namespace WechatTool
             HwndSetText(hwnd, text);
             if (send_mode == 0)
             {
-                keybd_event(WM_KEY_ENTER, 0, 0, 0);
-                keybd_event(WM_KEY_ENTER, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_RETURN, 0, 0, 0);
+                keybd_event(VK_RETURN, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             }
             else
             {
-                keybd_event(WM_KEY_CTRL, 0, 0, 0);
-                keybd_event(WM_KEY_ENTER, 0, 0, 0);
-                keybd_event(WM_KEY_CTRL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
-                keybd_event(WM_KEY_ENTER, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_CONTROL, 0, 0, 0);
+                keybd_event(VK_RETURN, 0, 0, 0);
+                keybd_event(VK_CONTROL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_RETURN, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             }
         }
 
@@ -181,15 +181,15 @@ namespace WechatTool
             HwndSetImage(hwnd, image);
             if (send_mode == 0)
             {
-                keybd_event(WM_KEY_ENTER, 0, 0, 0);
-                keybd_event(WM_KEY_ENTER, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_RETURN, 0, 0, 0);
+                keybd_event(VK_RETURN, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             }
             else
             {
-                keybd_event(WM_KEY_CTRL, 0, 0, 0);
-                keybd_event(WM_KEY_ENTER, 0, 0, 0);
-                keybd_event(WM_KEY_CTRL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
-                keybd_event(WM_KEY_ENTER, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_CONTROL, 0, 0, 0);
+                keybd_event(VK_RETURN, 0, 0, 0);
+                keybd_event(VK_CONTROL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_RETURN, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             }
         }
 
@@ -205,15 +205,15 @@ namespace WechatTool
             HwndSetFile(hwnd, file_path);
             if (send_mode == 0)
             {
-                keybd_event(WM_KEY_ENTER, 0, 0, 0);
-                keybd_event(WM_KEY_ENTER, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_RETURN, 0, 0, 0);
+                keybd_event(VK_RETURN, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             }
             else
             {
-                keybd_event(WM_KEY_CTRL, 0, 0, 0);
-                keybd_event(WM_KEY_ENTER, 0, 0, 0);
-                keybd_event(WM_KEY_CTRL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
-                keybd_event(WM_KEY_ENTER, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_CONTROL, 0, 0, 0);
+                keybd_event(VK_RETURN, 0, 0, 0);
+                keybd_event(VK_CONTROL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_RETURN, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             }
         }
 
@@ -255,9 +255,9 @@ namespace WechatTool
                     }
                 }
 
-                keybd_event(WM_KEY_CTRL, 0, 0, 0);
+                keybd_event(VK_CONTROL, 0, 0, 0);
                 keybd_event(0x56, 0, 0, 0);
-                keybd_event(WM_KEY_CTRL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+                keybd_event(VK_CONTROL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
                 keybd_event(0x56, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
                 // The 50 ms pause gives the target time before the next item replaces the
                 // clipboard contents.
@@ -277,9 +277,9 @@ namespace WechatTool
             System.Windows.Clipboard.SetFileDropList(new StringCollection() { file_path });
 
             SetForegroundWindow(hwnd);
-            keybd_event(WM_KEY_CTRL, 0, 0, 0);
+            keybd_event(VK_CONTROL, 0, 0, 0);
             keybd_event(0x56, 0, 0, 0);
-            keybd_event(WM_KEY_CTRL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+            keybd_event(VK_CONTROL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             keybd_event(0x56, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
         }
 
@@ -296,9 +296,9 @@ namespace WechatTool
             System.Windows.Clipboard.SetImage(image);
 
             SetForegroundWindow(hwnd);
-            keybd_event(WM_KEY_CTRL, 0, 0, 0);
+            keybd_event(VK_CONTROL, 0, 0, 0);
             keybd_event(0x56, 0, 0, 0);
-            keybd_event(WM_KEY_CTRL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
+            keybd_event(VK_CONTROL, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
             keybd_event(0x56, 0, (int)KeyboardEvent.KEYEVENTF_KEYUP, 0);
         }
 
