@@ -125,7 +125,6 @@ namespace WechatTool
         /// </summary>
         public static bool isSelfHwnd(IntPtr hwnd)
         {
-            StringBuilder strClassName = new StringBuilder(256);
             uint nProcessID = 0;
             GetWindowThreadProcessId(hwnd, out nProcessID);
             if (GetProcessName(nProcessID).ToLower() == "wechat.exe")
